@@ -1098,7 +1098,7 @@ public class GameManager : MonoBehaviour
         leaderBoardPlayerNameText.text = playerRank + ". " + player.name;
         leaderBoardPlayerScoreText.text = "" + playerScore;
     }
-    void closeRatePopup()
+    public void closeRatePopup()
     {
         ratePopUpShowed = false;
         ratePopUp.SetActive(false);

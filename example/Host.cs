@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays the host's part: turns typed lines into frames and the input a player gives (shared/START.md).
+/// </summary>
+public static class Host
+{
+    const string usage = "Lines: wait S | call TYPE[#N] METHOD [ARG] | click OBJECT | type OBJECT TEXT | stick X Y | boost down|up | mouse down|move X Y | mouse up | pause | resume | show";
+
+    public static void Run(string line)
+    {
+        string[] words = line.Trim().Split(' ');
+        string rest = string.Join(" ", words.Skip(2));
+        try
+        {
+            switch (words[0])
+            {
+                case "wait":
+                    for (int i = (int)Math.Round(number(words[1]) * 60f); i > 0; i--)
+                    {
+                        EngineHost.RunFrame();
+                    }
+                    return;
+                case "call":
+                    call(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+                    return;
+                case "click":
+                    shown(words[1]).GetComponent<Button>().onClick.Invoke();
+                    return;
+                case "type":
+                    shown(words[1]).GetComponent<InputField>().text = rest;
+                    return;
+                case "stick":
+                    GameManager.Instance.joyStick.HorizintalAxis.Value = number(words[1]);
+                    GameManager.Instance.joyStick.VerticalAxis.Value = number(words[2]);
+                    return;
+                case "boost" when words[1] == "down" || words[1] == "up":
+                    GameManager.Instance.boostButton._virtualButton.IsPressed = words[1] == "down";
+                    return;
+                case "mouse" when words[1] == "down" || words[1] == "move" || words[1] == "up":
+                    if (words[1] != "up")
+                    {
+                        Input.mousePosition = new Vector3(number(words[2]), number(words[3]), 0f);
+                    }
+                    if (words[1] != "move")
+                    {
+                        Input.SetMouseButton(words[1] == "down");
+                    }
+                    return;
+                case "pause":
+                case "resume":
+                    EngineHost.SendApplicationPause(words[0] == "pause");
+                    return;
+                case "show":
+                    show();
+                    return;
+            }
+        }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is ArgumentException)
+        {
+        }
+        Console.WriteLine(usage);
+    }
+
+    static float number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The active object of that name, as a player can only touch what is shown.</summary>
+    static GameObject shown(string name)
+    {
+        return EngineHost.objects.First(o => o.name == name && o.activeInHierarchy);
+    }
+
+    /// <summary>Calls a public method of the N-th component of that type, as a button's OnClick would.</summary>
+    static void call(string target, string method, string argument)
+    {
+        string[] parts = target.Split('#');
+        Type type = new[] { typeof(GameManager).Assembly, typeof(EngineHost).Assembly }.SelectMany(a => a.GetTypes()).First(t => t.Name == parts[0] && typeof(Component).IsAssignableFrom(t));
+        Component component = EngineHost.objects.SelectMany(o => o.GetComponents<Component>()).Where(type.IsInstanceOfType).ElementAt(parts.Length > 1 ? int.Parse(parts[1]) : 0);
+        MethodInfo m = type.GetMethods().First(x => x.Name == method && x.GetParameters().Length == (argument == null ? 0 : 1));
+        object[] args = argument == null ? null : new[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+        try
+        {
+            if (m.Invoke(component, args) is IEnumerator routine)
+            {
+                ((MonoBehaviour)component).StartCoroutine(routine);
+            }
+        }
+        catch (TargetInvocationException e)
+        {
+            Console.WriteLine("Exception: " + e.InnerException);
+        }
+    }
+
+    /// <summary>The screens that are active, then every shown text with its object's name.</summary>
+    static void show()
+    {
+        Transform canvas = EngineHost.objects.First(o => o.name == "canvas").transform;
+        Console.WriteLine("screens: " + string.Join(", ", Enumerable.Range(0, canvas.childCount).Select(canvas.GetChild).Where(s => s.gameObject.activeSelf).Select(s => s.name)));
+        foreach (GameObject o in EngineHost.objects.Where(o => o.activeInHierarchy))
+        {
+            Text text = o.GetComponent<Text>();
+            InputField field = o.GetComponent<InputField>();
+            TextMesh mesh = o.GetComponent<TextMesh>();
+            string shownText = text != null ? text.text : field != null ? "[" + field.text + "]" : mesh != null && o.name == "deadText" ? mesh.text : null;
+            if (!string.IsNullOrEmpty(shownText))
+            {
+                Console.WriteLine(o.name + ": " + shownText);
+            }
+        }
+    }
+}
