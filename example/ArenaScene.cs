@@ -58,7 +58,7 @@ public static class ArenaScene
         poolManager.pools = new List<PoolManager.ObjectPool>
         {
             new PoolManager.ObjectPool { prefab = buildKnight("Knight", false).gameObject, maximumInstances = 40, poolName = "Knight" },
-            new PoolManager.ObjectPool { prefab = piece, maximumInstances = 300, poolName = "BoostPiece" }
+            new PoolManager.ObjectPool { prefab = piece, maximumInstances = 900, poolName = "BoostPiece" }
         };
 
         gm.player = buildKnight("player", true);

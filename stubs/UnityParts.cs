@@ -287,6 +287,8 @@ namespace UnityEngine
             }
         }
 
+        static bool Live(BoxCollider2D c) { return c.enabled && c.gameObject.activeInHierarchy; }
+
         static Box Measure(BoxCollider2D c)
         {
             Transform t = c.transform;
@@ -329,6 +331,7 @@ namespace UnityEngine
             return box.halfX * Mathf.Abs(Vector2.Dot(box.axisX, axis)) + box.halfY * Mathf.Abs(Vector2.Dot(box.axisY, axis));
         }
 
+        // A collider switched off or deactivated in the middle of this step gets no more messages.
         static void Tell(BoxCollider2D collider, BoxCollider2D other)
         {
             List<GameObject> receivers = new List<GameObject> { collider.gameObject };
@@ -344,7 +347,7 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
                 {
-                    if (go.activeInHierarchy)
+                    if (Live(collider) && Live(other))
                     {
                         EngineHost.Send(b, "OnTriggerEnter2D", other);
                     }
