@@ -176,7 +176,7 @@ public static class ArenaScene
 
     /// <summary>
     /// A knight inactive until spawned: the root turns nothing, the body turns and holds the spear,
-    /// which points ahead along the body's local left.
+    /// which starts at the body's edge and points ahead along its local left.
     /// </summary>
     static Knight buildKnight(string name, bool isPlayer)
     {
@@ -189,6 +189,7 @@ public static class ArenaScene
         knight.body = child(root.transform, "body").transform;
         knight.spear = child(knight.body, "Spear", typeof(SpriteRenderer), typeof(BoxCollider2D)).transform;
         knight.spear.tag = "Spear";
+        knight.spear.localPosition = new Vector3(-0.5f, 0f, 0f);
         BoxCollider2D spearBox = knight.spear.GetComponent<BoxCollider2D>();
         spearBox.isTrigger = true;
         spearBox.size = new Vector2(1.5f, 0.25f);

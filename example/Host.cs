@@ -62,7 +62,7 @@ public static class Host
                     return;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is ArgumentException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is ArgumentException || e is InvalidOperationException)
         {
         }
         Console.WriteLine(usage);
