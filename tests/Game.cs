@@ -48,19 +48,25 @@ public class Game
         return Run("call GameManager startGame", "wait 0.1");
     }
 
-    /// <summary>Puts the killer's spear, pointing -x, through the victim, who faces +y, and runs a frame.</summary>
+    /// <summary>
+    /// At the spot farthest from other knights and pieces, puts the killer's spear, pointing -x, through
+    /// the victim, who faces +y, and runs a frame.
+    /// </summary>
     public Game Pierce(Knight victim, Knight killer)
     {
+        Transform[] others = gm.knights.Select(k => k.transform).Concat(PoolManager.Instance.activeList).Where(t => t != victim.transform && t != killer.transform).ToArray();
+        victim.transform.position = Enumerable.Range(0, 100).Select(i => new Vector3(-40f + 8f * (i % 10), -40f + 8f * (i / 10), 0f))
+            .OrderByDescending(p => others.Min(t => Vector2.Distance(p, t.position))).First();
         victim.body.rotation = Quaternion.Euler(0f, 0f, -90f);
         killer.body.rotation = Quaternion.identity;
         killer.transform.position = victim.transform.position + new Vector3(1f, 0f, 0f);
         return Run("wait 0.02");
     }
 
-    /// <summary>The player is piked and the dead screen comes.</summary>
+    /// <summary>The player is piked by a live knight and the dead screen comes.</summary>
     public Game Die()
     {
-        return Pierce(player, knight(0)).Run("wait 4");
+        return Pierce(player, gm.knights.Select(k => k.GetComponent<Knight>()).First(k => !k.isDead)).Run("wait 4");
     }
 
     public bool Printed(string text) { return output.ToString().Contains(text); }
