@@ -111,8 +111,10 @@ public class GameFlowTests
         Assert.Equal("3", game.gm.bestPlayerScoreText.text);
         Assert.Equal(3, PlayerPrefs.GetInt("BestScore"));
         Assert.Equal(3, SocialPlatformsManager.instance.boards["highscore"]);
+        Assert.False(SocialPlatformsManager.instance.boards.ContainsKey("kills"));
         Assert.True(game.gm.startBiggerArea.activeSelf);
         Assert.False(game.gm.defaultPlayButton.activeSelf);
+        Assert.False(game.Printed("Ad: interstitial shown"));
     }
 
     [Fact]
@@ -127,7 +129,6 @@ public class GameFlowTests
         Assert.Equal("3", game.gm.lastPlayerScoreText.text);
         Assert.Equal("50", game.gm.bestPlayerScoreText.text);
         Assert.Equal("4", game.gm.bestKillText.text);
-        Assert.False(SocialPlatformsManager.instance.boards.ContainsKey("kills"));
     }
 
     /// <summary>Plays a game of the given length and score from the third session on, and dies.</summary>
@@ -155,6 +156,7 @@ public class GameFlowTests
         game.player.gainScore(4f, true);
         game.Die();
         Assert.False(game.gm.ratePopUp.activeSelf);
+        Assert.True(game.Printed("Ad: interstitial shown"));
 
         Assert.False(rateableGame(19f, 4f).gm.ratePopUp.activeSelf);
         Assert.False(rateableGame(21f, 3f).gm.ratePopUp.activeSelf);

@@ -29,6 +29,12 @@ public class KnightTests
         Assert.Equal(Brain.AIState.Targetting, hunter.GetComponent<Brain>().state);
         Vector2 heading = hunter.body.rotation * Vector2.left;
         Assert.True(Vector2.Dot(heading, ((Vector2)(game.player.transform.position - hunter.transform.position)).normalized) > 0.7f);
+        bool boosted = hunter.boosting;
+        for (int i = 0; i < 30 && !boosted; i++)
+        {
+            boosted = game.Run("wait 0.1").knight(5).boosting;
+        }
+        Assert.True(boosted);
     }
 
     [Fact]
