@@ -30,10 +30,10 @@ public static class Host
                 case "call":
                     call(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                     return;
-                case "click":
+                case "click" when shown(words[1]).GetComponent<Button>() != null:
                     shown(words[1]).GetComponent<Button>().onClick.Invoke();
                     return;
-                case "type":
+                case "type" when shown(words[1]).GetComponent<InputField>() != null:
                     shown(words[1]).GetComponent<InputField>().text = rest;
                     return;
                 case "stick":
@@ -62,8 +62,14 @@ public static class Host
                     return;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is NullReferenceException || e is ArgumentException || e is InvalidOperationException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidOperationException)
         {
+        }
+        catch (Exception e)
+        {
+            // The game's own exception, which Unity would log before playing on.
+            Console.WriteLine("Exception: " + e);
+            return;
         }
         Console.WriteLine(usage);
     }
@@ -96,7 +102,7 @@ public static class Host
         }
         catch (TargetInvocationException e)
         {
-            Console.WriteLine("Exception: " + e.InnerException);
+            throw e.InnerException;
         }
     }
 
