@@ -30,11 +30,11 @@ public static class Host
                 case "call":
                     call(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                     return;
-                case "click" when shown(words[1]).GetComponent<Button>() != null:
-                    shown(words[1]).GetComponent<Button>().onClick.Invoke();
+                case "click" when shown(words[1]).GetComponent<Button>() is Button button:
+                    button.onClick.Invoke();
                     return;
-                case "type" when shown(words[1]).GetComponent<InputField>() != null:
-                    shown(words[1]).GetComponent<InputField>().text = rest;
+                case "type" when shown(words[1]).GetComponent<InputField>() is InputField field:
+                    field.text = rest;
                     return;
                 case "stick":
                     GameManager.Instance.joyStick.HorizintalAxis.Value = number(words[1]);

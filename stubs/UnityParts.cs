@@ -260,7 +260,7 @@ namespace UnityEngine
             }
             boxes.Sort((a, b) => (a.center.x - a.radius).CompareTo(b.center.x - b.radius));
             HashSet<(BoxCollider2D, BoxCollider2D)> now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
-            List<(BoxCollider2D, BoxCollider2D)> entering = new List<(BoxCollider2D, BoxCollider2D)>();
+            List<(Box, Box)> entering = new List<(Box, Box)>();
             for (int i = 0; i < boxes.Count; i++)
             {
                 Box a = boxes[i];
@@ -275,15 +275,15 @@ namespace UnityEngine
                     now.Add(pair);
                     if (!touching.Contains(pair))
                     {
-                        entering.Add((a.collider, b.collider));
+                        entering.Add((a, b));
                     }
                 }
             }
             touching = now;
-            foreach ((BoxCollider2D a, BoxCollider2D b) in entering)
+            foreach ((Box a, Box b) in entering)
             {
-                Tell(a, b);
-                Tell(b, a);
+                Tell(a, b.collider);
+                Tell(b, a.collider);
             }
         }
 
@@ -332,22 +332,18 @@ namespace UnityEngine
         }
 
         // A collider switched off or deactivated in the middle of this step gets no more messages.
-        static void Tell(BoxCollider2D collider, BoxCollider2D other)
+        static void Tell(Box box, BoxCollider2D other)
         {
-            List<GameObject> receivers = new List<GameObject> { collider.gameObject };
-            for (Transform p = collider.transform.parent; p != null; p = p.parent)
+            List<GameObject> receivers = new List<GameObject> { box.collider.gameObject };
+            if (box.body != null && box.body.gameObject != box.collider.gameObject)
             {
-                if (p.GetComponent<Rigidbody2D>() != null)
-                {
-                    receivers.Add(p.gameObject);
-                    break;
-                }
+                receivers.Add(box.body.gameObject);
             }
             foreach (GameObject go in receivers)
             {
                 foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
                 {
-                    if (Live(collider) && Live(other))
+                    if (Live(box.collider) && Live(other))
                     {
                         EngineHost.Send(b, "OnTriggerEnter2D", other);
                     }
