@@ -792,6 +792,8 @@ public class Knight : MonoBehaviour
         for (int i = 0; i < numberOfPieces; i++)
         {
             pieceList[i] = PoolManager.Instance.Spawn("BoostPiece", new Vector2(transform.position.x, transform.position.y), Quaternion.identity);
+            if (pieceList[i] == null)
+                break;
             degree = baseDegree * i;
 
             pieceList[i].transform.GetComponent<SpriteRenderer>().color = knightColor;

@@ -62,6 +62,24 @@ public class KnightTests
     }
 
     [Fact]
+    public void AKillWithTheBoostPiecesPoolUsedUpStillKillsAndGrowsTheKiller()
+    {
+        Game game = new Game().Run("wait 0.5");
+        while (PoolManager.Instance.Spawn("BoostPiece", new Vector3(1000f, 1000f, 0f), Quaternion.identity) != null)
+        {
+        }
+        Knight victim = game.knight(1), killer = game.knight(0);
+        float victimSize = victim.spearSize, killerSize = killer.spearSize;
+        int killerScore = killer.score;
+        game.Pierce(victim, killer);
+        Assert.True(victim.isDead);
+        Assert.True(killer.spearSize > killerSize);
+        Assert.Equal(killerScore + (int)(victimSize * 50), killer.score);
+        Assert.Equal(0, EngineHost.errors);
+        Assert.False(game.Printed("Exception"));
+    }
+
+    [Fact]
     public void SpearsGrowByAQuarterThenAnEighthUpToTheMaximumAndOnlyThePlayerCountsKills()
     {
         Game game = new Game().Play();
