@@ -106,7 +106,10 @@ public static class Host
         }
     }
 
-    /// <summary>The screens that are active, then every shown text with its object's name.</summary>
+    /// <summary>
+    /// The screens that are active, every shown text with its object's name, the shown buttons, then, while
+    /// the player's knight is in play, that knight and the knights within the camera's view of it.
+    /// </summary>
     static void show()
     {
         Transform canvas = EngineHost.objects.First(o => o.name == "canvas").transform;
@@ -122,5 +125,26 @@ public static class Host
                 Console.WriteLine(o.name + ": " + shownText);
             }
         }
+        // A button parked past the screen's edge until it slides in (screenshot, cross-promotion) is not shown.
+        Console.WriteLine("buttons: " + string.Join(", ", EngineHost.objects.Where(o => o.activeInHierarchy && o.GetComponent<Button>() != null
+            && o.transform.localPosition.x + ((RectTransform)o.transform).sizeDelta.x >= 0f && o.transform.localPosition.x < Screen.width / 2).Select(o => o.name)));
+        Knight player = GameManager.Instance.player;
+        if (player.gameObject.activeInHierarchy)
+        {
+            PlayerController controller = player.pController;
+            Vector2 heading = player.body.rotation * Vector2.left;
+            float size = controller.gameCamera.orthographicSize, degrees = ((float)Math.Atan2(heading.y, heading.x) * Mathf.Rad2Deg + 360f) % 360f;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "you: {0} heading {1:0} speed {2:0.00} spear {3:0.00} score {4} boost {5:0.00} bar {6:0.00} camera {7:0.00}{8}",
+                describe(player), degrees, player.GetComponent<Rigidbody2D>().velocity.magnitude, player.spearSize, player.score, player.boostPoint, controller.boostBarCursorImage.fillAmount, size,
+                controller.controllerArrow.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " arrow {0:0.00} long x{1:0.00}", -controller.controllerArrow.localPosition.x, controller.controllerArrow.localScale.x) : ""));
+            Vector3 centre = player.transform.position;
+            Console.WriteLine("near: " + string.Join(", ", EngineHost.objects.Select(o => o.GetComponent<Knight>()).Where(k => k != null && k != player && k.gameObject.activeInHierarchy
+                && Mathf.Abs(k.transform.position.x - centre.x) <= size * Screen.width / Screen.height && Mathf.Abs(k.transform.position.y - centre.y) <= size).Select(describe)));
+        }
+    }
+
+    static string describe(Knight knight)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "{0} ({1:0.0}, {2:0.0}){3}", knight.playerName.text, knight.transform.position.x, knight.transform.position.y, knight.isDead ? " dead" : "");
     }
 }
