@@ -361,7 +361,7 @@ public class GameManager : MonoBehaviour
                 if(screenShotButtonOpened == false)
                 {
                     screenShotButtonOpened = true;
-                    StartCoroutine(takeScreenshotButtonMover(true));
+                    screenshotButtonOpener = StartCoroutine(takeScreenshotButtonMover(true));
                 }
             }
         }
@@ -401,6 +401,7 @@ public class GameManager : MonoBehaviour
     }
 
     bool screenshotTaken, screenShotButtonOpened;
+    Coroutine screenshotButtonOpener;
 
     public void startGame()
     {
@@ -411,6 +412,7 @@ public class GameManager : MonoBehaviour
         {
             mainScene.SetActive(false);
             getTutorialScene(true);
+            return;
         }
         else
         {
@@ -587,7 +589,7 @@ public class GameManager : MonoBehaviour
         
         for (int i = 0; i < skinsList.Count; i++)
         {
-            if (skinsList[i].isLocked)
+            if (skinsList[i].isLocked && !unlockedSkinList.Contains(i))
             {
                 if (skinsList[i].killProgressCount > 0)
                 {
@@ -687,6 +689,7 @@ public class GameManager : MonoBehaviour
         {
             if(mainScene.activeSelf == false)
             {
+                isMainSceneTutorial = false;
                 deadScene.SetActive(false);
                 deadSceneObjects.SetActive(false);
             }
@@ -970,6 +973,10 @@ public class GameManager : MonoBehaviour
         }
         else
         {
+            if (screenshotButtonOpener != null)
+            {
+                StopCoroutine(screenshotButtonOpener);
+            }
             while (takeScreenshotButton.localPosition.x < 1000)
             {
                 tempPos.x += 7.5f;

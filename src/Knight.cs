@@ -551,7 +551,7 @@ public class Knight : MonoBehaviour
         shadowAnim.timeScale = 1.5f;
         moveSpeed *= 1.8f;
         rotateSpeed *= 1.15f;
-        StopCoroutine(removeTrail());
+        StopCoroutine("removeTrail");
         boostTrail.time = 0.75f;
         boostTrail.enabled = true;
         while (boostTimer < time && boostPoint > 0)
@@ -562,12 +562,12 @@ public class Knight : MonoBehaviour
             boostPoint -= Time.deltaTime * 4f;
         }
 
-        StartCoroutine(removeTrail());
+        StartCoroutine("removeTrail");
 
         headAnim.timeScale = 1f;
         shadowAnim.timeScale = 1f;
 
-        if (spearSize < GameManager.Instance.initialSpearSize)
+        if (spearSize > GameManager.Instance.initialSpearSize)
         {
             moveSpeed = GameManager.Instance.initialMoveSpeed - ((spearSize - GameManager.Instance.initialSpearSize) / GameManager.Instance.moveSpeedDivider);
             rotateSpeed = GameManager.Instance.initialRotateSpeed - ((spearSize - GameManager.Instance.initialSpearSize) / GameManager.Instance.rotateSpeedDivider);
@@ -765,12 +765,12 @@ public class Knight : MonoBehaviour
 
     IEnumerator fadeOutCourutine(float time)
     {
-        tempColor = Color.white;
+        Color fadeColor = Color.white;
         while (time > 0f)
         {
             time -= Time.deltaTime;
-            tempColor.a -= Time.deltaTime;
-            playerName.color = tempColor;
+            fadeColor.a -= Time.deltaTime;
+            playerName.color = fadeColor;
             yield return new WaitForSeconds(Time.deltaTime);
         }
     }

@@ -162,7 +162,7 @@ public class PlayerController : MonoBehaviour
                    playerKnight.moveSpeed *= 1.8f;
                    playerKnight.rotateSpeed *= 1.15f;
 
-                   StopCoroutine(removeTrail());
+                   StopCoroutine("removeTrail");
                    playerKnight.boostTrail.time = .75f;
                    playerKnight.boostTrail.enabled = true;
 
@@ -203,7 +203,7 @@ public class PlayerController : MonoBehaviour
                 speedButtonImage.enabled = true;
                 speedButtonHoverImage.enabled = false;
                 
-                StartCoroutine(removeTrail());
+                StartCoroutine("removeTrail");
                 playerKnight.headAnim.timeScale = 1f;
                 playerKnight.shadowAnim.timeScale = 1f;
 
@@ -211,9 +211,9 @@ public class PlayerController : MonoBehaviour
                     controllerArrow.localScale = Vector3.one;
 
                 // Without boost, speeds are recomputed from spear size every frame, which also
-                // undoes the boost factors. Below the initial spear size the difference is
-                // negative, so a positive divider raises speed above the initial value.
-                if (playerKnight.spearSize < GameManager.Instance.initialSpearSize)
+                // undoes the boost factors. Above the initial spear size speed drops by the
+                // difference over the divider, as in gainScore.
+                if (playerKnight.spearSize > GameManager.Instance.initialSpearSize)
                 {
                     playerKnight.moveSpeed = GameManager.Instance.initialMoveSpeed - (playerKnight.spearSize - GameManager.Instance.initialSpearSize) / GameManager.Instance.moveSpeedDivider;
                     playerKnight.rotateSpeed = GameManager.Instance.initialRotateSpeed - (playerKnight.spearSize - GameManager.Instance.initialSpearSize) / GameManager.Instance.rotateSpeedDivider;

@@ -19,6 +19,7 @@ public class PoolManager : MonoBehaviour {
 		else
 		{
             Destroy(this.gameObject);
+            return;
 		}
 
 		// Every pool instantiates its full set up front.

@@ -78,6 +78,8 @@ public class GameFlowTests
         Assert.True(game.gm.tutorialAnim1.activeSelf);
         game.Run("call GameManager CloseTutorial");
         Assert.Equal("mainScene", game.Screens());
+        game.Play().Die().Run("call GameManager getTutorialScene false", "call GameManager CloseTutorial");
+        Assert.Equal("deadScene,deadSceneObjects", game.Screens());
     }
 
     [Fact]

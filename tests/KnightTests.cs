@@ -23,7 +23,7 @@ public class KnightTests
         Assert.Equal(0, EngineHost.errors);
 
         game.Play();
-        Knight hunter = game.knight(5);
+        Knight hunter = game.gm.knights.Select(k => k.GetComponent<Knight>()).First(k => !k.isDead && k.spearSize == 1f);
         hunter.transform.position = game.player.transform.position + new Vector3(8f, 0f, 0f);
         game.Run("wait 1");
         Assert.Equal(Brain.AIState.Targetting, hunter.GetComponent<Brain>().state);
@@ -32,7 +32,8 @@ public class KnightTests
         bool boosted = hunter.boosting;
         for (int i = 0; i < 30 && !boosted; i++)
         {
-            boosted = game.Run("wait 0.1").knight(5).boosting;
+            game.Run("wait 0.1");
+            boosted = hunter.boosting;
         }
         Assert.True(boosted);
     }
@@ -94,6 +95,11 @@ public class KnightTests
         knight.spearSize = 7.9f;
         knight.gainScore(9f, false);
         Assert.Equal(8f, knight.spearSize);
+        knight.transform.position = new Vector3(200f, 200f, 0f);
+        knight.boostPoint = 10f;
+        knight.AiBoost(0.1f);
+        game.Run("wait 0.2");
+        Assert.Equal(5f - 7f / 3f, knight.moveSpeed, 3);
         Assert.Equal(0, game.gm.playerKillCount);
 
         game.player.gainScore(1f, true);

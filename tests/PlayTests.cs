@@ -26,6 +26,10 @@ public class PlayTests
         game.player.gainScore(4f, true);
         game.Run("wait 0.1");
         Assert.Equal(10f + 0.85f / 1.35f, game.gm.playerController.gameCamera.orthographicSize, 3);
+        Assert.Equal(5f - 0.85f / 3f, game.player.moveSpeed, 3);
+
+        game.Run("boost down", "wait 0.1", "boost up", "wait 0.3", "boost down", "wait 0.5");
+        Assert.True(game.player.boostTrail.enabled);
     }
 
     [Fact]
