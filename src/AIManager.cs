@@ -37,7 +37,7 @@ public class AIManager : MonoBehaviour
     /// The nearest knight other than the asker that is active and alive, by the stored positions, or
     /// null.
     /// </summary>
-    public Transform requestCloserPudge(GameObject asker)
+    public Transform requestClosestKnight(GameObject asker)
     {
         Transform closest = null;
         float closestDistance = float.MaxValue;

@@ -436,7 +436,7 @@ public class Knight : MonoBehaviour
                 {
                     if (!playerTargetter || (PlayerController.Instance != null && !PlayerController.Instance.gameObject.activeSelf))
                     {
-                        nearestKnight = AIManager.Instance.requestCloserPudge(gameObject);
+                        nearestKnight = AIManager.Instance.requestClosestKnight(gameObject);
                     }
 
                     else if(PlayerController.Instance != null && !PlayerController.Instance.playerKnight.isDead)
@@ -510,10 +510,10 @@ public class Knight : MonoBehaviour
 
 
 
-    public void SetName(string jellyname)
+    public void SetName(string knightName)
     {
-        name = jellyname;
-        playerName.text = jellyname;
+        name = knightName;
+        playerName.text = knightName;
     }
 
    

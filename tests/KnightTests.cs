@@ -121,16 +121,16 @@ public class KnightTests
             ai.locations[i] = asker.transform.position + new Vector3(100f + i, 0f, 0f);
         }
         ai.locations[0] = asker.transform.position;
-        Assert.Same(ai.knights[1], ai.requestCloserPudge(asker));
+        Assert.Same(ai.knights[1], ai.requestClosestKnight(asker));
         game.knight(1).isDead = true;
-        Assert.Same(ai.knights[2], ai.requestCloserPudge(asker));
+        Assert.Same(ai.knights[2], ai.requestClosestKnight(asker));
         game.gm.knights[2].SetActive(false);
-        Assert.Same(ai.knights[3], ai.requestCloserPudge(asker));
+        Assert.Same(ai.knights[3], ai.requestClosestKnight(asker));
         foreach (Knight knight in game.gm.knights.Select(k => k.GetComponent<Knight>()))
         {
             knight.isDead = true;
         }
-        Assert.Null(ai.requestCloserPudge(asker));
+        Assert.Null(ai.requestClosestKnight(asker));
     }
 
     [Fact]
