@@ -270,9 +270,8 @@ public class GameManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        TextAsset mytxtData = (TextAsset)Resources.Load<TextAsset>("nickNames");
-        string txt = mytxtData.text;
-        string[] names = txt.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        TextAsset nickNamesAsset = Resources.Load<TextAsset>("nickNames");
+        string[] names = nickNamesAsset.text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         for (int i = 0; i < names.Length; i++)
         {

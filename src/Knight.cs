@@ -121,7 +121,7 @@ public class Knight : MonoBehaviour
                 knightColor = GameManager.Instance.getSelectedKnightColor(PlayerPrefs.GetInt("PlayerColorId"));
 
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("GD_Player_ColorID",
-                    (float)PlayerPrefs.GetInt("PlayerColorId"));
+                    PlayerPrefs.GetInt("PlayerColorId"));
 
                 headAnim.Skeleton.SetSkin("0");
                 isSkinEquipped = false;

@@ -156,7 +156,7 @@ public class PoolManager : MonoBehaviour {
 			
 			for(int i = 0; i < maximumInstances; i++)
 			{
-				obj = (GameObject)Instantiate(prefab);
+				obj = Instantiate(prefab);
 				obj.SetActive(false);
 				obj.transform.parent = parent.transform;
                 
