@@ -1017,7 +1017,7 @@ public class GameManager : MonoBehaviour
             scores[i] = scores[maxIndex];
             scores[maxIndex] = tempScore;
 
-            tempName = names[i].ToString();
+            tempName = names[i];
             names[i] = names[maxIndex];
             names[maxIndex] = tempName;
 
